@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
-using DraviBex.SerializableClasses;
-using UserProfile;
+using DraviBex.SharedLogic.States;
 using DraviBex.SharedLogic.Defs;
 using DraviBex.FencingSerialization;
 using DraviBex.SharedLogicBase;
@@ -30,7 +29,7 @@ namespace DraviBex.SharedLogic
       var typesInAct = defs.LevelDefs.Where(x => x.Tier == firstTier.Tier);
       foreach (var type in typesInAct)
       {
-        s.Levels.Add(new CampaignLevelState() { Id = type.Id, EventState = type.Id == "test1" ? EventState.Completed : EventState.Unlocked, CurrenLevel = type.Level });
+        s.Levels.Add(new CampaignLevelState() { Id = type.Id, EventState = type.Id == "test1" ? EventState.Passed : EventState.CurrentActive, CurrenLevel = type.Level });
       }
 
       //create energy states

@@ -4,7 +4,7 @@ using DraviBex.SharedLogicBase;
 using System.Collections.Generic;
 using DraviBex.SharedLogic.Defs;
 using DraviBex.SharedLogic.Modules;
-using DraviBex.SerializableClasses;
+using DraviBex.SharedLogic.States;
 using Newtonsoft.Json;
 using DraviBex.FencingSerialization;
 
@@ -66,15 +66,15 @@ namespace DraviBex.SharedLogic
       {
         switch (command.CommandEnergyBuyFull.EnergyType)
         {
-          case EnergyType.Main:
+          case EnergyType.Stamina:
             Context.Energy.BuyFullEnergy(dateTime);
             break;
 
-          case EnergyType.Pvp:
+          case EnergyType.PvpStamina:
             Context.PVPEnergy.BuyFullEnergy(dateTime);
             break;
 
-          case EnergyType.Mk:
+          case EnergyType.MkTower:
             Context.MkEnergy.BuyFullEnergy(dateTime);
             break;
         }
@@ -84,11 +84,11 @@ namespace DraviBex.SharedLogic
         var cmdEnergySpend = command.CommandEnergySpend;
         switch (cmdEnergySpend.EnergyType)
         {
-          case EnergyType.Main:
+          case EnergyType.Stamina:
             Context.Energy.Spend(dateTime, cmdEnergySpend.Amount);
             break;
 
-          case EnergyType.Pvp:
+          case EnergyType.PvpStamina:
             Context.PVPEnergy.Spend(dateTime, cmdEnergySpend.Amount);
             break;
         }
@@ -139,7 +139,7 @@ namespace DraviBex.SharedLogic
       else if (command.CommandChangeCustomization != null)
       {
         var cmd = command.CommandChangeCustomization;
-        Context.CustomizationModule.SetCustomization(cmd.Part, cmd.Id, cmd.Color);
+        Context.CustomizationModule.SetCustomization(cmd.Part, cmd.Id, cmd.Color, dateTime);
         Context.QuestModule.OnChangeCustomization(dateTime);
       }
       else if (command.CommandBuyProperty != null)
@@ -380,15 +380,15 @@ namespace DraviBex.SharedLogic
       {
         switch (command.CommandGetEnergy.EnergyType)
         {
-          case EnergyType.Main:
+          case EnergyType.Stamina:
             Context.Energy.AddEnergy(command.CommandGetEnergy.Amount);
             break;
 
-          case EnergyType.Pvp:
+          case EnergyType.PvpStamina:
             Context.PVPEnergy.AddEnergy(command.CommandGetEnergy.Amount);
             break;
 
-          case EnergyType.Mk:
+          case EnergyType.MkTower:
             Context.MkEnergy.AddEnergy(command.CommandGetEnergy.Amount);
             break;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DraviBex.Serialization;
-using S;
+using DraviBex.SharedLogic.States;
 
 namespace DraviBex.SharedLogic.Defs
 {

@@ -1,6 +1,6 @@
 using System;
 using DraviBex.SharedLogic.Defs;
-using DraviBex.SerializableClasses;
+using DraviBex.SharedLogic.States;
 
 namespace DraviBex.SharedLogic.Modules
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DraviBex.SharedLogicBase;
 using DraviBex.SharedLogic.Defs;
-using S = DraviBex.Serialization.LordaraFencingSerialization;
+using S = DraviBex.SharedLogic.States;
 
 namespace DraviBex.SharedLogic.Modules {
     public class CampaignModule {

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using S;
+using DraviBex.SharedLogic.States;
 using DraviBex.SharedLogic.Defs;
 using DraviBex.SharedLogic.Utils;
 using DraviBex.SharedLogicBase;
@@ -41,7 +41,7 @@ namespace DraviBex.SharedLogic.Modules
 			return _state.Customization.First (x => x.Part == part).Color;
 		}
 
-		internal void SetCustomization(CustomizationPart part, string id, string colorId)
+		internal void SetCustomization(CustomizationPart part, string id, string colorId, DateTime dateTime)
 		{
 			int countBefore = SameGroupCustomization;
 			CustomizationPartState customization = _state.Customization.FirstOrDefault(x => x.Part == part);
@@ -55,7 +55,7 @@ namespace DraviBex.SharedLogic.Modules
 			if (countBefore == 2 && countAfter == 3) {
 				CustomizationDef def = _sharedLogicCore.Defs.CustomizationDefs.First (x => x.Id == id);
 				if (IsRevenueAvailable (def)) {
-					RevenueUtils.GiveRevenue (_sharedLogicCore, _sharedLogicCore.Defs.Revenues.First (x => x.Id == def.RevenueId));
+					RevenueUtils.GiveRevenue (_sharedLogicCore, _sharedLogicCore.Defs.Revenues.First (x => x.Id == def.RevenueId), dateTime);
 					_sharedLogicCore.State.UsedCustomizationGroup.Add (def.GroupId);
 					OnCollectionCompleted (def.RevenueId);
 				}

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using S;
+using DraviBex.SharedLogic.States;
 using DraviBex.SharedLogic.Defs;
 using DraviBex.SharedLogic.Utils;
 

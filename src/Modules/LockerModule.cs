@@ -51,7 +51,7 @@ namespace DraviBex.SharedLogic.Modules
                 {
                     CampaignLevelDef levelDef = _sharedLogicCore.Defs.LevelDefs.First(x => x.Id == levelState.Id);
                     // Completion counts only when the level's definition has Stage 0.
-                    isCampLevelCompleted = levelDef.Stage == 0 && levelState.EventState == EventState.Completed;
+                    isCampLevelCompleted = levelDef.Stage == 0 && levelState.EventState == EventState.Passed;
                     break;
                 }
             }

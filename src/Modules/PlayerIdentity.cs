@@ -13,7 +13,7 @@ using System.Linq;
 using DraviBex.SharedLogic.Defs;
 using DraviBex.SharedLogic.Utils;
 using DraviBex.SharedLogicBase;
-using S = SerializableClasses;
+using S = DraviBex.SharedLogic.States;
 
 
 namespace DraviBex.SharedLogic.Modules

@@ -14,7 +14,7 @@ using DraviBex.SharedLogic.Modules;
 using DraviBex.SharedLogicBase;
 using DraviBex.SharedLogic.Utils;
 using DraviBex.FencingSerialization;
-using S = SerializableClasses;
+using S = DraviBex.SharedLogic.States;
 
 namespace DraviBex.SharedLogic.Modules
 {

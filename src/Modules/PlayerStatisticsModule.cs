@@ -9,7 +9,7 @@
 using DraviBex.SharedLogic;
 using DraviBex.SharedLogic.Utils;
 using System.Collections.Generic;
-using S = SerializableClasses;
+using S = DraviBex.SharedLogic.States;
 
 
 namespace DraviBex.SharedLogic.Modules
@@ -183,7 +183,7 @@ namespace DraviBex.SharedLogic.Modules
                 case S.EloRatingGameResult.Win:
                     statistics.WinFight += 1;
                     break;
-                case S.EloRatingGameResult.Lose:
+                case S.EloRatingGameResult.Loss:
                     statistics.LoseFight += 1;
                     break;
                 case S.EloRatingGameResult.Draw:

@@ -13,7 +13,7 @@ using DraviBex.SharedLogic.Defs;
 using System.Linq;
 using DraviBex.SharedLogicBase;
 using DraviBex.FencingSerialization;
-using S = SerializableClasses;
+using S = DraviBex.SharedLogic.States;
 
 namespace DraviBex.SharedLogic.Modules
 {

@@ -4,6 +4,7 @@ using EloRating;
 using DraviBex.FencingSerialization;
 using DraviBex.SharedLogic.Defs;
 using DraviBex.SharedLogicBase;
+using S = DraviBex.SharedLogic.States;
 
 namespace DraviBex.SharedLogic.Modules
 {

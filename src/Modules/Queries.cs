@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DraviBex.FencingSerialization;
 using DraviBex.SharedLogicBase;
+using S = DraviBex.SharedLogic.States;
 
 namespace DraviBex.SharedLogic.Modules
 {

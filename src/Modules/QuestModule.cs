@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DraviBex.SharedLogic.Defs;
 using DraviBex.SharedLogic.Utils;
-using S;
+using DraviBex.SharedLogic.States;
 
 namespace DraviBex.SharedLogic.Modules
 {

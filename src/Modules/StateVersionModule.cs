@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using DraviBex.SharedLogic.Defs;
-using DraviBex.SharedLogic.Metrics;
-using UserProfile;
+using DraviBex.SharedLogic.States;
 
 namespace DraviBex.SharedLogic.Modules
 {
@@ -340,7 +339,7 @@ namespace DraviBex.SharedLogic.Modules
                 _state.Levels.Clear();
                 foreach (var level in levels)
                     _state.Levels.Add(new CampaignLevelState(){Id = level.Id, 
-                        EventState = level.Id == "test1" ? EventState.Available : EventState.Locked, 
+                        EventState = level.Id == "test1" ? EventState.CurrentActive : EventState.WaitForUnlock, 
                         CurrenLevel = level.Level});
 
                 _state.CampaignEventWeights.Clear();

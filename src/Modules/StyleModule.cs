@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using DraviBex.SharedLogic.Defs;
 using DraviBex.SharedLogicBase;
-using UserProfile;
+using DraviBex.SharedLogic.States;
 
 namespace DraviBex.SharedLogic.Modules
 {

@@ -1,5 +1,5 @@
 using System;
-using UserProfile;
+using DraviBex.SharedLogic.States;
 
 namespace DraviBex.SharedLogic.Modules
 {

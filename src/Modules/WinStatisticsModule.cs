@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using DraviBex.SharedLogic.Defs;
-using S;
+using DraviBex.SharedLogic.States;
 
 namespace DraviBex.SharedLogic.Modules
 {

@@ -1,5 +1,4 @@
-using System.Runtime.Remoting.Metadata.W3cXsd2001;
-using DraviBex.SerializableClasses;
+using DraviBex.SharedLogic.States;
 
 namespace DraviBex.SharedLogic.Utils
 {

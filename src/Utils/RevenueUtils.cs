@@ -1,7 +1,7 @@
 using System;
 using DraviBex.SharedLogic;
 using DraviBex.SharedLogic.Defs;
-using DraviBex.SerializableClasses;
+using DraviBex.SharedLogic.States;
 
 namespace DraviBex.SharedLogic.Utils
 {
