@@ -522,6 +522,8 @@ namespace DraviBex.SharedLogic.Modules {
 					randomEvent.OldPrizeExp = oldRevenue.Exp;
 
 					AddLevel(randomEvent, index);
+					RecalculateEventWeights(randomEvent);
+					return;
 				}
 			}
 		}

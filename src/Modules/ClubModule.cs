@@ -240,6 +240,8 @@ namespace DraviBex.SharedLogic.Modules
 			if (!missionState.Completed) {
 				missionState.Friends.Clear ();
 				missionState.Completed = true;
+				if (!_sharedLogicCore.State.ClubCompletedMisttions.Contains (missionId))
+					_sharedLogicCore.State.ClubCompletedMisttions.Add (missionId);
 				OnMissionCompleted (missionId);
 			}
 		}
