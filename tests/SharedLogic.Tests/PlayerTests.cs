@@ -50,17 +50,29 @@ namespace SharedLogic.Tests
             Assert.Equal("fb_2", game.State.FacebookId);
         }
 
+        /// <summary>A player who picked a gender (the first reward stamp) and opened Customization.</summary>
+        private static Game DailyRewardGame()
+        {
+            var game = new Game();
+            game.Send(new Command { CommandSetGender = new CommandSetGender { Gender = PlayerChar.Man } });
+            game.Send(new Command { CommandSetMenuVisited = new CommandSetMenuVisited { MenuId = "Customization" } });
+            game.Time = game.Time.AddHours(24);
+            return game;
+        }
+
+        private static Command Claim()
+        {
+            return new Command { CommandClaimDailyReward = new CommandClaimDailyReward() };
+        }
+
         [Fact]
         public void DailyRewards()
         {
-            var game = new Game();
+            var game = DailyRewardGame();
             var daily = game.Core.Context.DailyRewardsModule;
-            game.Send(new Command { CommandSetGender = new CommandSetGender { Gender = PlayerChar.Man } });
-            game.Send(new Command { CommandSetMenuVisited = new CommandSetMenuVisited { MenuId = "Customization" } });
 
-            game.Time = game.Time.AddHours(24);
             Assert.True(daily.IsDailyRewardTime(game.Time.Ticks));
-            game.Send(new Command { CommandClaimDailyReward = new CommandClaimDailyReward() });
+            game.Send(Claim());
 
             Assert.Equal(50, game.State.Ingame);
             Assert.Equal(2, daily.GetCurrentDay());
@@ -69,19 +81,16 @@ namespace SharedLogic.Tests
         [Fact]
         public void ADailyRewardWaits24HoursAfterTheLastOneAndForTheTierUnlockSequence()
         {
-            var game = new Game();
+            var game = DailyRewardGame();
             var daily = game.Core.Context.DailyRewardsModule;
-            game.Send(new Command { CommandSetGender = new CommandSetGender { Gender = PlayerChar.Man } });
-            game.Send(new Command { CommandSetMenuVisited = new CommandSetMenuVisited { MenuId = "Customization" } });
-            game.Time = game.Time.AddHours(24);
-            game.Send(new Command { CommandClaimDailyReward = new CommandClaimDailyReward() });
+            game.Send(Claim());
 
             game.Time = game.Time.AddHours(23);
-            game.Send(new Command { CommandClaimDailyReward = new CommandClaimDailyReward() });
+            game.Send(Claim());
             Assert.Equal(50, game.State.Ingame);
 
             game.Time = game.Time.AddHours(1);
-            game.Send(new Command { CommandClaimDailyReward = new CommandClaimDailyReward() });
+            game.Send(Claim());
             Assert.Equal(50 + 100, game.State.Ingame);
 
             game.Time = game.Time.AddHours(24);
