@@ -508,7 +508,7 @@ namespace DraviBex.SharedLogic.Modules
                 {
                     state.Completed = questState.Completed - questDef.Amount;
                     OnQuestCompletedIncrement(state.Id, state.Completed);
-                    CheckCompletion(dateTime, state, questDef);
+                    CheckCompletion(dateTime, state, _sharedLogicCore.Defs.QuestsById[state.Id]);
                 }
                 RemoveQuest(questId);
             }

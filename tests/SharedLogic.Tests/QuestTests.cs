@@ -67,17 +67,19 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
-        public void AQuestRevenueIsPaidOnceAndTheNextAchievementOfTheChainTakesTheRest()
+        public void AQuestRevenueIsPaidOnceAndTheNextAchievementOfTheChainTakesTheRestAndCompletesByItsOwnAmount()
         {
             var game = new Game();
             game.Fight("reutlingen_1", EloRatingGameResult.Win);
-            game.Send(new Command { CommandIncreaseQuestCompletedNumber = new CommandIncreaseQuestCompletedNumber { QuestId = "achievement_finish_event_1", Increment = 2 } });
+            game.Send(new Command { CommandIncreaseQuestCompletedNumber = new CommandIncreaseQuestCompletedNumber { QuestId = "achievement_finish_event_1", Increment = 3 } });
 
             game.Send(new Command { CommandGetQuestRevenue = new CommandGetQuestRevenue { QuestId = "achievement_finish_event_1" } });
 
             Assert.Equal(5, game.State.Real);
             Assert.Null(game.Quest("achievement_finish_event_1"));
-            Assert.Equal(2, game.Quest("achievement_finish_event_2").Completed);
+            var next = game.Quest("achievement_finish_event_2");
+            Assert.Equal(3, next.Completed);
+            Assert.True(next.CompleteRegistred);
             Assert.Throws<Exception>(() => game.Send(new Command { CommandGetQuestRevenue = new CommandGetQuestRevenue { QuestId = "achievement_finish_event_1" } }));
         }
 
