@@ -44,14 +44,14 @@ namespace SharedLogic.Tests
             Core.Process(command);
         }
 
-        public void Fight(string levelId, EloRatingGameResult result, int playerHits = 5, int opponentHits = 2)
+        public void Fight(string levelId, EloRatingGameResult result, int playerHits = 5, int opponentHits = 2, int blocks = 0)
         {
             Send(new Command
             {
                 CommandPvpProcessResults = new CommandPvpProcessResults
                 {
                     CurrentLevel = levelId, Result = result, PlayerHits = playerHits, PlayerPoints = playerHits,
-                    OpponentHits = opponentHits, OpponentPoints = opponentHits
+                    OpponentHits = opponentHits, OpponentPoints = opponentHits, Blocks = blocks
                 }
             });
         }

@@ -18,14 +18,7 @@ namespace SharedLogic.Tests
         private static void Contest(Game game, EloRatingGameResult result, int punctures = 5, int blocks = 0, bool flawless = false)
         {
             game.Send(new Command { CommandMkBattleStarted = new CommandMkBattleStarted() });
-            game.Send(new Command
-            {
-                CommandPvpProcessResults = new CommandPvpProcessResults
-                {
-                    CurrentLevel = game.Core.Context.MkTowerModule.CurrentLevelId, Result = result,
-                    PlayerHits = punctures, PlayerPoints = punctures, Blocks = blocks, OpponentHits = flawless ? 0 : 2
-                }
-            });
+            game.Fight(game.Core.Context.MkTowerModule.CurrentLevelId, result, punctures, flawless ? 0 : 2, blocks);
         }
 
         [Fact]
