@@ -137,7 +137,10 @@ namespace DraviBex.SharedLogic.Modules
 			var myPlayer = TournamentData.Players.First(x => x.UserId == _sharedLogic.State.UserId);
 			myPlayer.Rating = PlayerRating;
 
-			RandomizeOpponents();
+			if (TournamentData.FightsRemain > 0)
+				RandomizeOpponents();
+			else
+				TournamentData.Opponents.Clear();
 		}
 
 		public EloDivision GetEloDivision(int rating) { return _eloRatingCalculator.GetDivision(rating); }

@@ -110,6 +110,25 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
+        public void AnEloTournamentEndsAfterItsTenthFight()
+        {
+            var game = new Game();
+            var tournament = game.Core.Context.PvpTournament;
+            game.Send(new Command { CommandTournamentTryUpdate = new CommandTournamentTryUpdate() });
+
+            for (var i = 0; i < 10; i++)
+            {
+                var data = tournament.PvpTournamentData;
+                var opponent = data.Players[data.Opponents[0]];
+                game.Send(new Command { CommandTournamentProcessResults = new CommandTournamentProcessResults { OpponentUid = opponent.UserId, Result = EloRatingGameResult.Loss } });
+            }
+
+            Assert.Equal(10, tournament.TournamentRating.PlayedGames);
+            Assert.Equal(0, tournament.PvpTournamentData.FightsRemain);
+            Assert.Empty(tournament.PvpTournamentData.Opponents);
+        }
+
+        [Fact]
         public void EloRatingsMoveByTheExpectedScore()
         {
             var calculator = new EloRatingCalculator();
