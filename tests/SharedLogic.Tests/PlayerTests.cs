@@ -38,6 +38,20 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
+        public void EveryCountryCanBeRegisteredWithItsFlag()
+        {
+            foreach (var country in Game.LoadDefinitions().Countries)
+            {
+                var game = new Game();
+
+                game.Send(new Command { CommandRegistration = new CommandRegistration { Country = country.Id, SetHomeCountry = true } });
+
+                Assert.Equal(country.Id, game.State.HomeCountry);
+                Assert.Equal(country.Id, game.State.Banner);
+            }
+        }
+
+        [Fact]
         public void OnlyTheFirstFacebookLinkPays()
         {
             var game = new Game();
