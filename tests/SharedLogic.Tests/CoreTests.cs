@@ -108,6 +108,6 @@ namespace SharedLogic.Tests
             Assert.NotEqual(hash, first.Core.GetStateControlHash());
         }
 
-        private const int PinnedNewPlayerHash = 612364274;
+        private const int PinnedNewPlayerHash = 138861862;
     }
 }

@@ -24,6 +24,25 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
+        public void BattleAndClubCommandsCompleteTheirAchievements()
+        {
+            var game = new Game();
+
+            game.Send(new Command { CommandQuestRegisterBattleAction = new CommandQuestRegisterBattleAction { LevelId = "pvp_arena", ActionType = BattleActionType.CounterAttack, IsFirst = true } });
+            game.Send(new Command { CommandRegisterBlock = new CommandRegisterBlock { LevelId = "pvp_arena", CountOfBlocks = 5 } });
+            game.Send(new Command { CommandRegisterSuperFastAttack = new CommandRegisterSuperFastAttack { Counter = 3 } });
+            game.Send(new Command { CommandCompleteQuestUseFocus = new CommandCompleteQuestUseFocus { CounterOfUseFocus = 3 } });
+            game.Send(new Command { CommandRegisterQuestNonStopAttack = new CommandRegisterQuestNonStopAttack() });
+            game.Send(new Command { CommandInviteFriendToClub = new CommandInviteFriendToClub() });
+            game.Send(new Command { CommandCheckClubFriendsCount = new CommandCheckClubFriendsCount { FriendCount = 3 } });
+
+            foreach (var id in new[] { "use_action", "first_use_action", "block_actions", "fast_attacks", "focus_attacks", "non_stop_attack", "join_club" })
+                Assert.True(game.Quest("achievement_" + id).CompleteRegistred, id);
+            Assert.Equal(1, game.Quest("achievement_friends_in_club").Completed);
+            Assert.Equal("common_pvp_win_3", Assert.Single(game.Core.Context.Queries.PvpQuestStates).Id);
+        }
+
+        [Fact]
         public void CompletingAQuestThatIsNotDoneThrows()
         {
             var game = new Game();
