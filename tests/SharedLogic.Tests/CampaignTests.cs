@@ -81,6 +81,18 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
+        public void ALostBossFightPaysNoReal()
+        {
+            var game = new Game();
+            var real = game.State.Real;
+
+            game.Fight("reutlingen_boss", EloRatingGameResult.Loss);
+
+            Assert.Equal(real, game.State.Real);
+            Assert.Equal(20, game.State.Ingame);
+        }
+
+        [Fact]
         public void AFinalDuelPaysButCountsNoStatistics()
         {
             var game = new Game();
