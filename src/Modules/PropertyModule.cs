@@ -1,6 +1,6 @@
 /*
- * Keeps what the player owns (State.OwnedProperty) and sells properties for the prices of their
- * definitions. An empty property id counts as owned, so items without a property are free.
+ * Keeps what the player owns (State.OwnedProperty) and sells each property once for the prices of
+ * its definition. An empty property id counts as owned, so items without a property are free.
  */
 using System;
 using System.Linq;
@@ -41,6 +41,10 @@ namespace DraviBex.SharedLogic.Modules
             if (propertyDef == null)
             {
                 throw new Exception("Property " + propertyId + " doesn't exist in defs");
+            }
+            if (IsPropertyOwned(propertyId))
+            {
+                throw new Exception("Property " + propertyId + " is already owned");
             }
             var money = _sharedLogicCore.Context.MoneyModule;
             if (money.Ingame < propertyDef.PriceIngame || money.Real < propertyDef.PriceReal || money.TowerMoney < propertyDef.PriceTower)

@@ -47,6 +47,19 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
+        public void BuyingAnOwnedPropertyAgainFailsAndChangesNothing()
+        {
+            var game = new Game();
+            game.Send(new Command { CommandUnlockAll = new CommandUnlockAll { ingameAmount = 150 } });
+            game.Send(Buy("epee_10"));
+
+            Assert.Throws<Exception>(() => game.Send(Buy("epee_10")));
+
+            Assert.Equal(75, game.State.Ingame);
+            Assert.Equal(new[] { "epee_10" }, game.State.OwnedProperty);
+        }
+
+        [Fact]
         public void TowerMoneyPaysTowerPrices()
         {
             var game = new Game();
