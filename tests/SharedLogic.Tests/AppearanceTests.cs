@@ -37,6 +37,15 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
+        public void ANewPlayerWearsADefaultItemOnEveryPart()
+        {
+            var customization = new Game().Core.Context.CustomizationModule;
+
+            foreach (CustomizationPart part in Enum.GetValues(typeof(CustomizationPart)))
+                Assert.NotNull(customization.CustomizationByPart(part));
+        }
+
+        [Fact]
         public void AnActionReplacesTheActiveActionOfItsSlot()
         {
             var game = new Game();
