@@ -205,10 +205,13 @@ namespace DraviBex.SharedLogic.Modules
 
         public TimeSpan TimeToFullTank(DateTime time)
         {
-            // Counts missing points from the stored amount. The first point arrives after
-            // SpanToNextRefill and each further point takes a full interval. Example: max 5,
-            // stored 2, a 600 s interval and 200 s into it give 400 s + 2 × 600 s = 1600 s.
-            double millisecondsToFillAllEnegry = LordaraMathf.Max(EmptyEnergyAmount - 1, 0) * OnePointRefillDuration.TotalMilliseconds;
+            // Counts missing points from the current amount, so a full pool needs no time. The first
+            // point arrives after SpanToNextRefill and each further point takes a full interval.
+            // Example: max 5, current 2, a 600 s interval and 200 s into it give 400 s + 2 × 600 s = 1600 s.
+            var missingEnergy = MaxEnergy - GetCurrentAmount(time);
+            if (missingEnergy <= 0)
+                return TimeSpan.Zero;
+            double millisecondsToFillAllEnegry = LordaraMathf.Max(missingEnergy - 1, 0) * OnePointRefillDuration.TotalMilliseconds;
             return SpanToNextRefill(time) + TimeSpan.FromMilliseconds(millisecondsToFillAllEnegry);
         }
 

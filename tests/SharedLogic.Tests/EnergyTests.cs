@@ -35,6 +35,8 @@ namespace SharedLogic.Tests
             Assert.Equal(1, game.Core.Context.PVPEnergy.GetCurrentAmount(game.Time));
             Assert.Equal("09:00", energy.TimeToRefillText(game.Time.AddMinutes(1)));
             Assert.Equal(TimeSpan.FromMinutes(20), energy.TimeToFullTank(game.Time));
+            Assert.Equal(TimeSpan.FromMinutes(5), energy.TimeToFullTank(game.Time.AddMinutes(15)));
+            Assert.Equal(TimeSpan.Zero, energy.TimeToFullTank(game.Time.AddMinutes(20)));
 
             game.Time = game.Time.AddMinutes(5);
             game.Send(new Command { CommandResetEnergySpentTimestamp = new CommandResetEnergySpentTimestamp() });
