@@ -383,7 +383,7 @@ namespace DraviBex.SharedLogic.Modules
 
         private void AddCompletedCounter(Func<QuestDef, bool> questChecker, int counter, DateTime time)
         {
-            foreach (QuestState questState in _sharedLogicCore.State.QuestState)
+            foreach (QuestState questState in _sharedLogicCore.State.QuestState.ToList())
             {
 
                 QuestDef questDef = _sharedLogicCore.Defs.QuestsById[questState.Id];
@@ -415,7 +415,7 @@ namespace DraviBex.SharedLogic.Modules
 
         private void IncrementCompletedCounter(Func<QuestDef, bool> questChecker, DateTime time)
         {
-            foreach (QuestState questState in _sharedLogicCore.State.QuestState)
+            foreach (QuestState questState in _sharedLogicCore.State.QuestState.ToList())
             {
 
                 QuestDef questDef = _sharedLogicCore.Defs.QuestsById[questState.Id];

@@ -43,6 +43,20 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
+        public void ADailyQuestThatACounterCommandCompletesIsRemoved()
+        {
+            var game = new Game();
+            game.Defs.QuestsById["achievement_non_stop_attack"].QuestClass = QuestClass.Daily;
+            game.Defs.QuestsById["achievement_focus_attacks"].QuestClass = QuestClass.Daily;
+
+            game.Send(new Command { CommandRegisterQuestNonStopAttack = new CommandRegisterQuestNonStopAttack() });
+            game.Send(new Command { CommandCompleteQuestUseFocus = new CommandCompleteQuestUseFocus { CounterOfUseFocus = 3 } });
+
+            Assert.Null(game.Quest("achievement_non_stop_attack"));
+            Assert.Null(game.Quest("achievement_focus_attacks"));
+        }
+
+        [Fact]
         public void CompletingAQuestThatIsNotDoneThrows()
         {
             var game = new Game();
