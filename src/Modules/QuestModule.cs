@@ -441,7 +441,7 @@ namespace DraviBex.SharedLogic.Modules
                 return;
             }
 
-            if (questState.Completed == questDef.Amount)
+            if (questState.Completed >= questDef.Amount)
             {
                 CompleteQuest(questDef.Id, time);
             }

@@ -43,6 +43,16 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
+        public void ACounterThatPassesTheAmountCompletesTheQuest()
+        {
+            var game = new Game();
+
+            game.Send(new Command { CommandRegisterBlock = new CommandRegisterBlock { LevelId = "pvp_arena", CountOfBlocks = 7 } });
+
+            Assert.True(game.Quest("achievement_block_actions").CompleteRegistred);
+        }
+
+        [Fact]
         public void ADailyQuestThatACounterCommandCompletesIsRemoved()
         {
             var game = new Game();
