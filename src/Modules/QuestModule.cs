@@ -292,7 +292,7 @@ namespace DraviBex.SharedLogic.Modules
                         }
                         break;
                     case QuestType.WinNTimesInRow:
-                        wasIncrementCompletedCount = cmd.Result == EloRatingGameResult.Win
+                        wasIncrementCompletedCount |= cmd.Result == EloRatingGameResult.Win
                             ? IncrementCompletedCounter(questStates[i], questDef, time)
                             : ResetCompletedCounter(questStates[i]);
                         break;
