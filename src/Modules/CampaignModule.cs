@@ -815,12 +815,12 @@ namespace DraviBex.SharedLogic.Modules {
 
 				if (dictLevels.Tier == tier.Tier) {
 					var level = _sharedLogicCore.State.Levels.Find(x => x.Id == dictLevels.Id);
-					if (level.EventState == S.EventState.Passed)
+					if (level != null && level.EventState == S.EventState.Passed)
                         return false;
 				}
 
-				var state = _sharedLogicCore.State.Levels.First(x => x.Id == currentBossFightDef.Id);
-				return state.EventState != S.EventState.WaitForUnlock;
+				var state = _sharedLogicCore.State.Levels.FirstOrDefault(x => x.Id == currentBossFightDef.Id);
+				return state != null && state.EventState != S.EventState.WaitForUnlock;
 			}
 		}
 

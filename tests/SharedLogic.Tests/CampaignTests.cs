@@ -49,6 +49,16 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
+        public void NoBossFightIsAvailableInATierWhoseLevelsHaveNoSavedStateYet()
+        {
+            var game = new Game(s => s.Levels.First(x => x.Id == "reutlingen_boss").EventState = EventState.Passed);
+            var campaign = game.Core.Context.CampaignModule;
+
+            Assert.Equal(CampaignTier.Chateaux, campaign.GetCurrentTierDef().Tier);
+            Assert.False(campaign.IsBossFightAvailable);
+        }
+
+        [Fact]
         public void WinningAMissionLevelOpensItsLocker()
         {
             var game = new Game();
