@@ -830,7 +830,7 @@ namespace DraviBex.SharedLogic.Modules {
 
 		public string GetCurrentTierName(CampaignTierDef def) {
 			var country = GetCurrentCountry(def);
-			return _sharedLogicCore.Defs.LevelTiers.First(x => x.CountryId == country.Id).Name;
+			return (_sharedLogicCore.Defs.LevelTiers.FirstOrDefault(x => x.CountryId == country.Id) ?? def).Name;
 		}
 
 		public CountryDef GetCurrentCountry(CampaignTierDef def) {

@@ -59,6 +59,19 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
+        public void ATierOfThePlayersHomeCountryIsShownInAnotherCountryUnderItsOwnName()
+        {
+            var game = new Game();
+            var campaign = game.Core.Context.CampaignModule;
+            var chateaux = campaign.GetTierDefByTier(CampaignTier.Chateaux);
+
+            game.Send(new Command { CommandRegistration = new CommandRegistration { Country = "fra", SetHomeCountry = true } });
+
+            Assert.Equal("ita", campaign.GetCurrentCountry(chateaux).Id);
+            Assert.Equal("Chateaux", campaign.GetCurrentTierName(chateaux));
+        }
+
+        [Fact]
         public void WinningAMissionLevelOpensItsLocker()
         {
             var game = new Game();
