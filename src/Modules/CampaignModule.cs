@@ -168,7 +168,7 @@ namespace DraviBex.SharedLogic.Modules {
 				ProcessPvePlayerSkill(levelDef, cmd);
 			}
 
-			if (currentCampaignWon || levelDef.CampaignSection == S.CampaignSection.FinalDuel) {
+			if ((currentCampaignWon && levelDef.CampaignSection != S.CampaignSection.Bossfight) || levelDef.CampaignSection == S.CampaignSection.FinalDuel) {
 				if (state != null) {
 					S.EventState pastState;
 					MarkLevelPassed(cmd.CurrentLevel, out pastState);
