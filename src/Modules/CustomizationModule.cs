@@ -38,7 +38,7 @@ namespace DraviBex.SharedLogic.Modules
 
 		public string CustomizationColorByPart(CustomizationPart part)
 		{
-			return _state.Customization.First (x => x.Part == part).Color;
+			return _state.Customization.FirstOrDefault (x => x.Part == part)?.Color;
 		}
 
 		internal void SetCustomization(CustomizationPart part, string id, string colorId, DateTime dateTime)

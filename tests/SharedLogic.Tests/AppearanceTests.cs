@@ -42,7 +42,10 @@ namespace SharedLogic.Tests
             var customization = new Game().Core.Context.CustomizationModule;
 
             foreach (CustomizationPart part in Enum.GetValues(typeof(CustomizationPart)))
+            {
                 Assert.NotNull(customization.CustomizationByPart(part));
+                Assert.Null(customization.CustomizationColorByPart(part));
+            }
         }
 
         [Fact]
