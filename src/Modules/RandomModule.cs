@@ -34,7 +34,7 @@ namespace DraviBex.SharedLogic.Modules
         internal float RandomFloat(float min, float max)
         {
             var range = LordaraMathf.Abs(max - min);
-            return min + Random() * range;
+            return Math.Min(min, max) + Random() * range;
         }
 
         /// <summary>
