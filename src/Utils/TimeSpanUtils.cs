@@ -6,10 +6,10 @@ namespace DraviBex.SharedLogic.Utils
   {
     public static string ToPrettyStringWithSeconds(this TimeSpan timeToRefill)
     {
-      if (timeToRefill.Hours > 0)
+      if (timeToRefill.TotalHours >= 1)
       {
         return string.Format("{0}:{1:D2}:{2:D2}",
-          timeToRefill.Hours,
+          (int)timeToRefill.TotalHours,
           timeToRefill.Minutes,
           timeToRefill.Seconds);
       }
