@@ -46,9 +46,9 @@ namespace DraviBex.SharedLogic.Modules
         internal void ResetSpentTimestamp(DateTime time)
         {
             // Folds time-restored points into the stored amount and restarts refill timing from
-            // now, discarding partial progress. The clamp uses the definition's MaximumEnergy,
-            // without the perk coefficient.
-            _state.Amount = LordaraMathf.Clamp(GetCurrentAmount(time), 0, _def.MaximumEnergy);
+            // now, discarding partial progress. The clamp uses MaxEnergy, so perk-granted points
+            // are kept.
+            _state.Amount = LordaraMathf.Clamp(GetCurrentAmount(time), 0, MaxEnergy);
             _state.LastSpentTimestamp = time.Ticks;
         }
 
