@@ -54,7 +54,7 @@ namespace DraviBex.SharedLogic.Modules
 			"Gorrim Foxhall", "Gorrim Greystone", "Gorrim Hollin", "Gorrim Ironwood", "Gorrim Juniper",
 			"Helka Ashgrove", "Helka Brindle", "Helka Coldwater", "Helka Dunmere", "Helka Emberly",
 			"Helka Foxhall", "Helka Greystone", "Helka Hollin", "Helka Ironwood", "Helka Juniper",
-			"Ivo Ashgrove", "Helka Ironwood", "Ivo Coldwater", "Ivo Dunmere", "Ivo Emberly",
+			"Ivo Ashgrove", "Ivo Brindle", "Ivo Coldwater", "Ivo Dunmere", "Ivo Emberly",
 			"Ivo Foxhall", "Ivo Greystone", "Ivo Hollin", "Ivo Ironwood", "Ivo Juniper",
 			"Jorna Ashgrove", "Jorna Brindle", "Jorna Coldwater", "Jorna Dunmere", "Jorna Emberly",
 			"Jorna Foxhall", "Jorna Greystone", "Jorna Hollin", "Jorna Ironwood", "Jorna Juniper",
