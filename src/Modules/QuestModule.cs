@@ -144,7 +144,7 @@ namespace DraviBex.SharedLogic.Modules
             int sameCount = _sharedLogicCore.Context.CustomizationModule.SameGroupCustomization;
             if (sameCount == 3)
             {
-                List<QuestState> questStates = _sharedLogicCore.State.QuestState;
+                List<QuestState> questStates = _sharedLogicCore.State.QuestState.ToList();
                 for (var i = 0; i < questStates.Count; i++)
                 {
                     QuestDef questDef = _sharedLogicCore.Defs.QuestsById[questStates[i].Id];
@@ -202,7 +202,7 @@ namespace DraviBex.SharedLogic.Modules
         {
             _sharedLogicCore.State.QuestLogicData.LastUsedAction = action;
             BattleActionFamily battleActionFamily = _sharedLogicCore.Defs.ActionDefs.First(x => x.Type == action).Family;
-            List<QuestState> questStates = _sharedLogicCore.State.QuestState;
+            List<QuestState> questStates = _sharedLogicCore.State.QuestState.ToList();
             for (int i = 0; i < questStates.Count; i++)
             {
                 QuestDef questDef = _sharedLogicCore.Defs.QuestsById[questStates[i].Id];
@@ -230,7 +230,7 @@ namespace DraviBex.SharedLogic.Modules
         internal void ProcessResults(CommandPvpProcessResults cmd, DateTime time)
         {
             bool wasIncrementCompletedCount = false;
-            List<QuestState> questStates = _sharedLogicCore.State.QuestState;
+            List<QuestState> questStates = _sharedLogicCore.State.QuestState.ToList();
             for (int i = 0; i < questStates.Count; i++)
             {
                 if (IsQuestInCooldown(time, questStates[i]))
@@ -603,7 +603,7 @@ namespace DraviBex.SharedLogic.Modules
 
         internal void RegisterBlock(string levelId, int countOfBlocks, DateTime time)
         {
-            List<QuestState> questStates = _sharedLogicCore.State.QuestState;
+            List<QuestState> questStates = _sharedLogicCore.State.QuestState.ToList();
             for (int i = 0; i < questStates.Count; i++)
             {
                 QuestDef questDef = _sharedLogicCore.Defs.QuestsById[questStates[i].Id];

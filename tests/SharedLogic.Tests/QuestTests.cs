@@ -53,15 +53,19 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
-        public void ADailyQuestThatACounterCommandCompletesIsRemoved()
+        public void ADailyQuestIsRemovedOnCompletionAndTheQuestsAfterItStillCount()
         {
             var game = new Game();
+            game.Defs.QuestsById["achievement_finish_event_1"].QuestType = QuestType.Win;
             game.Defs.QuestsById["achievement_non_stop_attack"].QuestClass = QuestClass.Daily;
             game.Defs.QuestsById["achievement_focus_attacks"].QuestClass = QuestClass.Daily;
 
+            game.Fight("reutlingen_1", EloRatingGameResult.Win);
             game.Send(new Command { CommandRegisterQuestNonStopAttack = new CommandRegisterQuestNonStopAttack() });
             game.Send(new Command { CommandCompleteQuestUseFocus = new CommandCompleteQuestUseFocus { CounterOfUseFocus = 3 } });
 
+            Assert.Null(game.Quest("daily_win_1"));
+            Assert.True(game.Quest("achievement_finish_event_1").CompleteRegistred);
             Assert.Null(game.Quest("achievement_non_stop_attack"));
             Assert.Null(game.Quest("achievement_focus_attacks"));
         }
