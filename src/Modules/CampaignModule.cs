@@ -131,7 +131,7 @@ namespace DraviBex.SharedLogic.Modules {
 				_sharedLogicCore.Context.StyleModule.AddExpToCurrentStyleGroup(styleExp);
 			}
 
-			var currentCampaignWon =   cmd.Result == S.EloRatingGameResult.Win && (levelDef.CampaignSection == S.CampaignSection.Campaign || levelDef.CampaignSection == S.CampaignSection.Bossfight);
+			var currentCampaignWon =   cmd.Result == S.EloRatingGameResult.Win && levelDef.CampaignSection == S.CampaignSection.Campaign;
 
 			if (cmd.Result == S.EloRatingGameResult.Win && levelDef.CampaignSection == S.CampaignSection.Bossfight) {
 				S.EventState tmpPastState;
@@ -168,7 +168,7 @@ namespace DraviBex.SharedLogic.Modules {
 				ProcessPvePlayerSkill(levelDef, cmd);
 			}
 
-			if ((currentCampaignWon && levelDef.CampaignSection != S.CampaignSection.Bossfight) || levelDef.CampaignSection == S.CampaignSection.FinalDuel) {
+			if (currentCampaignWon || levelDef.CampaignSection == S.CampaignSection.FinalDuel) {
 				if (state != null) {
 					S.EventState pastState;
 					MarkLevelPassed(cmd.CurrentLevel, out pastState);
