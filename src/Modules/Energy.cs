@@ -211,7 +211,7 @@ namespace DraviBex.SharedLogic.Modules
             var missingEnergy = MaxEnergy - GetCurrentAmount(time);
             if (missingEnergy <= 0)
                 return TimeSpan.Zero;
-            double millisecondsToFillAllEnegry = LordaraMathf.Max(missingEnergy - 1, 0) * OnePointRefillDuration.TotalMilliseconds;
+            double millisecondsToFillAllEnegry = (missingEnergy - 1) * OnePointRefillDuration.TotalMilliseconds;
             return SpanToNextRefill(time) + TimeSpan.FromMilliseconds(millisecondsToFillAllEnegry);
         }
 
