@@ -102,7 +102,7 @@ namespace DraviBex.SharedLogic
         "fie",
       });
 
-      s.Version = 6;
+      s.Version = Modules.StateVersionModule.CURRENT_SAVE_VERSION;
       s.NewLevelUnlocked = true;
 
       return s;

@@ -190,7 +190,7 @@ namespace DraviBex.SharedLogic.Modules
 		{
 			float speedUpCoeff = 1 - _perkModule.GetPercCoeff(PerkType.ClubMissionDurationPerc) ?? 1;
 			ClubMission mission = _sharedLogicCore.Defs.ClubMission.First(x => x.Id == missionId);
-			long missionDuration = (long)(mission.Duration * 1000 * 10000L * speedUpCoeff);
+			long missionDuration = (long)(mission.Duration * TimeSpan.TicksPerSecond * speedUpCoeff);
 			return StartTimestamp(missionId) + missionDuration;
 		}
 

@@ -153,7 +153,7 @@ namespace DraviBex.SharedLogic.Modules
         private int CalculateVictoryPoints(bool flawlessVictory, int punctures, int blocks)
         {
             // Base points for any win.
-            int victoryPoints = 100;
+            int victoryPoints = VictoryLeaderboardPoints;
             if (flawlessVictory)
             {
                 victoryPoints += FlawlessVictoryLeaderboardPoints;

@@ -17,7 +17,7 @@ namespace DraviBex.SharedLogic.Modules
         {
             int randomSeed = (int)((_sharedLogic.State.RandomSeed * 9301L + 49297L) % 233280L);
             _sharedLogic.State.RandomSeed = randomSeed;
-            return randomSeed/(float)(233280);
+            return randomSeed / 233280f;
         }
 
         internal int RandomInt(int max)

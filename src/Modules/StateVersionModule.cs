@@ -10,7 +10,7 @@ namespace DraviBex.SharedLogic.Modules
     public class StateVersionModule
     {
         private readonly SharedLogicCore _sharedLogic;
-        private const int CURRENT_SAVE_VERSION = 6;
+        internal const int CURRENT_SAVE_VERSION = 6;
 
         internal StateVersionModule(SharedLogicCore sharedLogic)
         {
