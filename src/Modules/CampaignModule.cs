@@ -102,7 +102,7 @@ namespace DraviBex.SharedLogic.Modules {
 				}
 			}
 
-			var revenue1 = GetRevenue(cmd.Result, cmd.CurrentLevel);
+			var battleRevenue = GetRevenue(cmd.Result, cmd.CurrentLevel);
 
 			var coefficient = _sharedLogicCore.Context.PerkModule.GetPercCoeff(S.PerkType.ReflectedHits);
 			if (coefficient != null && cmd.PlayerHits > 0) {
@@ -110,19 +110,17 @@ namespace DraviBex.SharedLogic.Modules {
 			}
 
 			if (levelDef.CampaignSection == S.CampaignSection.Pvp && (cmd.Result == S.EloRatingGameResult.Win || cmd.Result == S.EloRatingGameResult.Loss)) {
-				_sharedLogicCore.Context.QuestModule.GiveRevenue(revenue1, timestamp);
+				_sharedLogicCore.Context.QuestModule.GiveRevenue(battleRevenue, timestamp);
 
-				var tmp = _sharedLogicCore.Context.PerkModule.GetPercCoeff(S.PerkType.AzzurraFight);
-				if (tmp != null) {
-					_sharedLogicCore.Context.MoneyModule.AddIngame((int) tmp.Value);
+				var azzurraFightCoeff = _sharedLogicCore.Context.PerkModule.GetPercCoeff(S.PerkType.AzzurraFight);
+				if (azzurraFightCoeff != null) {
+					_sharedLogicCore.Context.MoneyModule.AddIngame((int) azzurraFightCoeff.Value);
 				}
 			} else {
-				var PointsRevenue = 0;
-				var DamageRevenue = 0;
-				var FlawlessVictoryRevenue = GetFlawlessVictoryRevenueBonus(levelDef, cmd.Result, cmd.OpponentHits, cmd.OpponentPoints);
+				var flawlessVictoryRevenue = GetFlawlessVictoryRevenueBonus(levelDef, cmd.Result, cmd.OpponentHits, cmd.OpponentPoints);
 
-				money.AddIngame(revenue1.Ingame + PointsRevenue + DamageRevenue + FlawlessVictoryRevenue);
-				money.AddReal(revenue1.Real);
+				money.AddIngame(battleRevenue.Ingame + flawlessVictoryRevenue);
+				money.AddReal(battleRevenue.Real);
 			}
 
 			if (levelDef.CampaignSection != S.CampaignSection.FinalDuel) {
@@ -134,10 +132,10 @@ namespace DraviBex.SharedLogic.Modules {
 			var currentCampaignWon =   cmd.Result == S.EloRatingGameResult.Win && levelDef.CampaignSection == S.CampaignSection.Campaign;
 
 			if (cmd.Result == S.EloRatingGameResult.Win && levelDef.CampaignSection == S.CampaignSection.Bossfight) {
-				S.EventState tmpPastState;
-				MarkLevelPassed(cmd.CurrentLevel, out tmpPastState);
+				S.EventState bossPastState;
+				MarkLevelPassed(cmd.CurrentLevel, out bossPastState);
 
-				if (tmpPastState == S.EventState.CurrentActive) {
+				if (bossPastState == S.EventState.CurrentActive) {
 					TryUnlockNextTierEvents(levelDef);
 					TryUnlockBlockedLevel(levelDef);
 					
@@ -227,8 +225,8 @@ namespace DraviBex.SharedLogic.Modules {
 
 			var skillDef = _sharedLogicCore.Context.PlayerSkillModule.CurrentPveSkillDef;
 
-			var tmpPoints = _sharedLogicCore.State.DifficultySkillPoints;
-			var tmpSkillLevel = _sharedLogicCore.Context.PlayerSkillModule.CurrentPveSkillLevel;
+			var oldPoints = _sharedLogicCore.State.DifficultySkillPoints;
+			var oldSkillLevel = _sharedLogicCore.Context.PlayerSkillModule.CurrentPveSkillLevel;
 
 			float points = 0;
 			if (cmd.Result == S.EloRatingGameResult.Win)
@@ -279,14 +277,14 @@ namespace DraviBex.SharedLogic.Modules {
 			_sharedLogicCore.State.DifficultySkillPoints = LordaraMathf.Clamp(_sharedLogicCore.State.DifficultySkillPoints, 0, 100);
 
 			skillDef = _sharedLogicCore.Context.PlayerSkillModule.CurrentPveSkillDef;
-			var tmpNewSkillLevel = _sharedLogicCore.Context.PlayerSkillModule.CurrentPveSkillLevel;
-			if (tmpNewSkillLevel > tmpSkillLevel) {
+			var newSkillLevel = _sharedLogicCore.Context.PlayerSkillModule.CurrentPveSkillLevel;
+			if (newSkillLevel > oldSkillLevel) {
 				_sharedLogicCore.State.DifficultySkillPoints = skillDef.MinPointsToActivate + LordaraMathf.Abs(skillDef.PointsPerDefeat) * 1.5f;
-			} else if (tmpNewSkillLevel < tmpSkillLevel) {
+			} else if (newSkillLevel < oldSkillLevel) {
 				_sharedLogicCore.State.DifficultySkillPoints = skillDef.MinPointsToActivate;
 			}
 
-			_sharedLogicCore.Log("Skill points changed from " + tmpPoints + " to " + _sharedLogicCore.State.DifficultySkillPoints);
+			_sharedLogicCore.Log("Skill points changed from " + oldPoints + " to " + _sharedLogicCore.State.DifficultySkillPoints);
 		}
 
 		internal void ReplaceEvent(S.CommandReplacePveEvent cmd, DateTime timestamp) {
@@ -441,9 +439,9 @@ namespace DraviBex.SharedLogic.Modules {
 				_sharedLogicCore.Log("Can't add random event after level " + currentLevelDef.Id);
 			} else {
 				if (currentTierRandomLevelDefs.Count > currentTierEvents.Length) {
-					var nextEventId = currentTierRandomLevelDefs[currentTierEvents.Length];
+					var nextEventDef = currentTierRandomLevelDefs[currentTierEvents.Length];
 
-					var nextEvent = levelStates.First(x => x.Id == nextEventId.Id);
+					var nextEvent = levelStates.First(x => x.Id == nextEventDef.Id);
 					nextEvent.OldId = "";
 					nextEvent.OldPrizeExp = 0;
 
@@ -467,7 +465,6 @@ namespace DraviBex.SharedLogic.Modules {
 				}
 
 				var levelStates = LevelStates;
-				var currentTierEvents = levelStates.Where(x => x.EventState != S.EventState.WaitForUnlock && currentTierDefs.Any(d => d.Id == x.Id)).ToArray();
 
 				var sameTierActiveEvents = levelStates.Where(x => x.EventState != S.EventState.WaitForUnlock && allDefs.First(def => def.Id == x.Id).Tier == currentLevelDef.Tier).ToList();
 
@@ -499,12 +496,12 @@ namespace DraviBex.SharedLogic.Modules {
 						var found = false;
 						for (var sortIndex = weights.Count - 1; sortIndex >= 0; sortIndex--) {
 							var eventType = weights[sortIndex].EventType;
-							for (var index1 = 0; index1 < randomEventLevelDefs.Count; index1++) {
+							for (var defIndex = 0; defIndex < randomEventLevelDefs.Count; defIndex++) {
 								if (currentLevelDef.IsMultiStaged(_sharedLogicCore.Defs) && eventType == S.CampaignEventType.MultiStageRegular) {
 									continue;
 								}
-								if (randomEventLevelDefs[index1].EventType == eventType) {
-									randomIndex = index1;
+								if (randomEventLevelDefs[defIndex].EventType == eventType) {
+									randomIndex = defIndex;
 									found = true;
 									break;
 								}
@@ -515,9 +512,9 @@ namespace DraviBex.SharedLogic.Modules {
 						}
 					}
 
-					var randomEventId = randomEventLevelDefs[randomIndex];
+					var randomEventDef = randomEventLevelDefs[randomIndex];
 
-					var randomEvent = levelStates.First(x => x.Id == randomEventId.Id);
+					var randomEvent = levelStates.First(x => x.Id == randomEventDef.Id);
 					randomEvent.OldId = currentLevelDef.Id;
 					randomEvent.OldPrizeExp = oldRevenue.Exp;
 
@@ -700,9 +697,9 @@ namespace DraviBex.SharedLogic.Modules {
 
 				var currentTierEvents = levelStates.Where(x => x.EventState != S.EventState.WaitForUnlock && allDefs.First(def => def.Id == x.Id).Tier == nextLevelDef.Tier).ToArray();
 
-				var randomEventId = _sharedLogicCore.Context.Random.RandomInt(0, currentTierEvents.Length);
+				var randomEventIndex = _sharedLogicCore.Context.Random.RandomInt(0, currentTierEvents.Length);
 
-				var idEventToReplace = currentTierEvents[randomEventId].Id;
+				var idEventToReplace = currentTierEvents[randomEventIndex].Id;
 				var blockedEvent = _sharedLogicCore.State.Levels.First(x => x.Id == idEventToReplace);
 
 				int index = _sharedLogicCore.State.Levels.IndexOf(blockedEvent);
@@ -786,10 +783,7 @@ namespace DraviBex.SharedLogic.Modules {
 		}
 
 		public CampaignTierDef GetTierDefByTier(S.CampaignTier tier) {
-			var defs = _sharedLogicCore.Defs;
-			var result = defs.LevelTiers.First(x => x.Tier == tier);
-
-			return result;
+			return _sharedLogicCore.Defs.LevelTiers.First(x => x.Tier == tier);
 		}
 
 		public bool IsBossFightAvailable {
@@ -811,10 +805,10 @@ namespace DraviBex.SharedLogic.Modules {
 						return false;
 				}
 
-				var dictLevels = _sharedLogicCore.Defs.LevelDefs.Last(x => x.Level > 0);
+				var lastLevelDef = _sharedLogicCore.Defs.LevelDefs.Last(x => x.Level > 0);
 
-				if (dictLevels.Tier == tier.Tier) {
-					var level = _sharedLogicCore.State.Levels.Find(x => x.Id == dictLevels.Id);
+				if (lastLevelDef.Tier == tier.Tier) {
+					var level = _sharedLogicCore.State.Levels.Find(x => x.Id == lastLevelDef.Id);
 					if (level != null && level.EventState == S.EventState.Passed)
                         return false;
 				}
