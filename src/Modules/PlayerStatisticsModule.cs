@@ -175,10 +175,10 @@ namespace DraviBex.SharedLogic.Modules
         /// A draw changes no counter, not even TotalFight. A win or loss adds to its own counter
         /// and to TotalFight, and any other enum value adds to TotalFight only.
         /// </summary>
-        public void CampaingFight(S.EloRatingGameResult isFight)
+        public void CampaingFight(S.EloRatingGameResult result)
         {
             S.OnTierFightStatistics statistics = _sharedLogicCore.State.TierFightStatistics;
-            switch (isFight)
+            switch (result)
             {
                 case S.EloRatingGameResult.Win:
                     statistics.WinFight += 1;

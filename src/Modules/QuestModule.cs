@@ -54,8 +54,7 @@ namespace DraviBex.SharedLogic.Modules
         {
             get
             {
-                var dateTime = new DateTime(0) + QuestCooldown;
-                return dateTime;
+                return new DateTime(0) + QuestCooldown;
             }
         }
 
@@ -70,41 +69,41 @@ namespace DraviBex.SharedLogic.Modules
                 AchievementDefaultTimestamp);
         }
 
-        private void OnEventLockerUnlocked(string s)
+        private void OnEventLockerUnlocked(string lockerId)
         {
             IncrementCompletedCounter(
                 def =>
                     def.QuestType == QuestType.WinAllWeaponsInId &&
                     _sharedLogicCore.Defs.WeaponDefs.Any(
-                        x => x.LockerId == s && _sharedLogicCore.Context.PropertyModule.IsPropertyOwned(x.PropertyId)),
+                        x => x.LockerId == lockerId && _sharedLogicCore.Context.PropertyModule.IsPropertyOwned(x.PropertyId)),
                 AchievementDefaultTimestamp);
         }
 
-        private void OnGotProperty(string s)
+        private void OnGotProperty(string propertyId)
         {
             IncrementCompletedCounter(
                 def =>
                     def.QuestType == QuestType.WinAllWeaponsInId &&
                     _sharedLogicCore.Defs.WeaponDefs.Any(
-                        x => x.PropertyId == s), AchievementDefaultTimestamp);
+                        x => x.PropertyId == propertyId), AchievementDefaultTimestamp);
             IncrementCompletedCounter(
                 def =>
                     def.QuestType == QuestType.WinAllBannersInId
                     && _sharedLogicCore.Defs.Banners.Any(
-                        x => x.PropertyId == s),
+                        x => x.PropertyId == propertyId),
                 AchievementDefaultTimestamp);
         }
 
 
-        private void OnBuyProperty(string s, bool b)
+        private void OnBuyProperty(string propertyId, bool paidWithReal)
         {
             IncrementCompletedCounter(def => def.QuestType == QuestType.WinAllCustomizationsInId &&
                                              _sharedLogicCore.Defs.CustomizationColors.Any(
-                                                 x => x.PropertyId == s),
+                                                 x => x.PropertyId == propertyId),
                 AchievementDefaultTimestamp);
         }
 
-        private void OnMissionCompleted(string s)
+        private void OnMissionCompleted(string missionId)
         {
             IncrementCompletedCounter(QuestType.WinClanCoop, AchievementDefaultTimestamp);
 

@@ -4,19 +4,19 @@ namespace DraviBex.SharedLogic.Utils
 {
   public static class CommonUtils
   {
-    public static bool CanSkipIntro(this CampaignEventType _eventType)
+    public static bool CanSkipIntro(this CampaignEventType eventType)
     {
       return true;
     }
 
-    public static bool HasLoadingScreen(this CampaignEventType _eventType)
+    public static bool HasLoadingScreen(this CampaignEventType eventType)
     {
-      return _eventType != CampaignEventType.ContestPracticePlay;
+      return eventType != CampaignEventType.ContestPracticePlay;
     }
 
-    public static bool HasStartBattleScreen(this CampaignEventType _eventType)
+    public static bool HasStartBattleScreen(this CampaignEventType eventType)
     {
-      return _eventType != CampaignEventType.ContestPracticePlay;
+      return eventType != CampaignEventType.ContestPracticePlay;
     }
   }
 }
