@@ -188,8 +188,7 @@ namespace DraviBex.SharedLogic.Defs
 		public bool IsTutorial { get { return CampaignSection == CampaignSection.Tutorial; } }
 		public int GetStagesCount(Definitions defs)
 		{
-			var stage = defs.LevelDefs.Count(x => x.Tier == Tier && x.LadderStep == LadderStep && LadderStep > 0);
-			return stage;
+			return defs.LevelDefs.Count(x => x.Tier == Tier && x.LadderStep == LadderStep && LadderStep > 0);
 		}
 		
 		public bool IsLastStage(Definitions defs)

@@ -64,9 +64,9 @@ namespace DraviBex.SharedLogic.Modules
 			OnCustomizationChanged (part, id, colorId);
 		}
 
-		public bool IsRevenueAvailable(CustomizationDef _customizationDef)
+		public bool IsRevenueAvailable(CustomizationDef customizationDef)
 		{
-			return !HasAlreadyReceivedRevenue (_customizationDef.GroupId) && !_customizationDef.Default;
+			return !HasAlreadyReceivedRevenue (customizationDef.GroupId) && !customizationDef.Default;
 		}
 
 		public bool HasAlreadyReceivedRevenue(int groupId)
@@ -81,8 +81,7 @@ namespace DraviBex.SharedLogic.Modules
 				int hairstyleGroup = CountCustomizationWithSameGroup (CustomizationPart.HairStyle);
 				int outfitGroup = CountCustomizationWithSameGroup (CustomizationPart.Outfit);
 				int weaponGroup = CountCustomizationWithSameGroup (CustomizationPart.Weapon);
-				int max = LordaraMathf.Max (hairstyleGroup, outfitGroup, weaponGroup);
-				return max;
+				return LordaraMathf.Max (hairstyleGroup, outfitGroup, weaponGroup);
 			}
 		}
 

@@ -89,9 +89,9 @@ namespace DraviBex.SharedLogic.Modules
                 // Comparing RealInapp before and after SpendReal shows whether the purchase drew
                 // on the in-app portion. Only then does OnBuyEnergyWithInapp fire, and it fires
                 // before OnBuyEnergy.
-                var anyMonetizationInappWasSpent = _sharedLogicCore.State.RealInapp;
+                var realInappBefore = _sharedLogicCore.State.RealInapp;
                 _sharedLogicCore.Context.MoneyModule.SpendReal(_def.RefillCost);
-                if (anyMonetizationInappWasSpent > _sharedLogicCore.State.RealInapp)
+                if (realInappBefore > _sharedLogicCore.State.RealInapp)
                 {
 
                     OnBuyEnergyWithInapp.Invoke(_energyType);
@@ -125,10 +125,10 @@ namespace DraviBex.SharedLogic.Modules
             var currentAmount = _state.Amount;
             var lastSpent = new DateTime(_state.LastSpentTimestamp);
             var span = time - lastSpent;
-            var feltSeconds = span.TotalSeconds;
-            var feltPointEnergy = feltSeconds / _def.OnePointRefillDurationSeconds;
-            int feltEnergy = (int)feltPointEnergy;
-            int restoredAmount = feltEnergy + currentAmount;
+            var elapsedSeconds = span.TotalSeconds;
+            var elapsedPointEnergy = elapsedSeconds / _def.OnePointRefillDurationSeconds;
+            int elapsedEnergy = (int)elapsedPointEnergy;
+            int restoredAmount = elapsedEnergy + currentAmount;
             currentAmount = LordaraMathf.Clamp(restoredAmount, 0, MaxEnergy);
             return currentAmount;
         }
