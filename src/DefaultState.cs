@@ -26,10 +26,10 @@ namespace DraviBex.SharedLogic
 
       //add default campaign level
       var firstTier = defs.LevelTiers[0];
-      var typesInAct = defs.LevelDefs.Where(x => x.Tier == firstTier.Tier);
-      foreach (var type in typesInAct)
+      var firstTierLevels = defs.LevelDefs.Where(x => x.Tier == firstTier.Tier);
+      foreach (var levelDef in firstTierLevels)
       {
-        s.Levels.Add(new CampaignLevelState() { Id = type.Id, EventState = type.Id == "test1" ? EventState.Passed : EventState.CurrentActive, CurrenLevel = type.Level });
+        s.Levels.Add(new CampaignLevelState() { Id = levelDef.Id, EventState = levelDef.Id == "test1" ? EventState.Passed : EventState.CurrentActive, CurrenLevel = levelDef.Level });
       }
 
       //create energy states
@@ -53,10 +53,10 @@ namespace DraviBex.SharedLogic
       {
         if (questDef.AddToDefaultState)
         {
-          var q = new QuestState() { Id = questDef.Id };
+          var quest = new QuestState() { Id = questDef.Id };
           if (questDef.QuestType == QuestType.FIFFForceProgress)
-            q.Completed = 1;
-          s.QuestState.Add(q);
+            quest.Completed = 1;
+          s.QuestState.Add(quest);
         }
       }
 

@@ -214,11 +214,11 @@ namespace DraviBex.SharedLogic.Modules
 
             void ConvertLevels()
             {
-                int lockerId = 46;
+                int compensatedLevel = 46;
                 var level = GetLevelByExp(_state.Experience);
-                while (lockerId < level)
+                while (compensatedLevel < level)
                 {
-                    lockerId++;
+                    compensatedLevel++;
                     _state.Real += 1;
                 }
             }
@@ -243,11 +243,11 @@ namespace DraviBex.SharedLogic.Modules
 
             void GiveAchievements()
             {
-                int resource = GetLevelByExp(_state.Experience);
+                int level = GetLevelByExp(_state.Experience);
 
-                int resourceQuestEvent = _state.Experience / 30;
+                int finishedEventCount = _state.Experience / 30;
                 QuestState quest = _state.QuestState.First(x => x.Id == "achievement_finish_event_1");
-                quest.Completed = resourceQuestEvent;
+                quest.Completed = finishedEventCount;
 
                 //выдача за набор оружия
                 var itemsForNewSystem = new string[]
@@ -266,12 +266,12 @@ namespace DraviBex.SharedLogic.Modules
                 //локеры за оружия
             };
 
-                int resourceItemsByNewSystem = 0;
+                int collectedWeaponCount = 0;
                 foreach (var prop in itemsForNewSystem)
                 {
                     if (_state.OwnedProperty.Contains(prop))
                     {
-                        resourceItemsByNewSystem++;
+                        collectedWeaponCount++;
                     }
                 }
 
@@ -286,15 +286,15 @@ namespace DraviBex.SharedLogic.Modules
                 {
                     if (_state.UnlockedLockers.Contains(prop))
                     {
-                        resourceItemsByNewSystem++;
+                        collectedWeaponCount++;
                     }
                 }
                 quest = _state.QuestState.First(x => x.Id == "achievement_quest_collect_weapons_1");
-                quest.Completed = resourceItemsByNewSystem;
+                quest.Completed = collectedWeaponCount;
 
                 //выдача за количество доступных экшнов
                 quest = _state.QuestState.First(x => x.Id == "achievement_quest_open_all_actions");
-                if (resource > 24)
+                if (level > 24)
                 {
                     quest.Completed = 1;
                 }
@@ -439,10 +439,10 @@ namespace DraviBex.SharedLogic.Modules
             private readonly SportsmanState _state;
             private readonly SharedLogicCore _sharedLogicCore;
 
-            public ConvertorV4_V6(SharedLogicCore sharedLogic, SportsmanState _state)
+            public ConvertorV4_V6(SharedLogicCore sharedLogic, SportsmanState state)
             {
-                this._state = _state;
-                this._sharedLogicCore = sharedLogic;
+                _state = state;
+                _sharedLogicCore = sharedLogic;
             }
 
             public void Convert(DateTime currentTime)
@@ -455,15 +455,15 @@ namespace DraviBex.SharedLogic.Modules
             {
                 _state.QuestState.RemoveAll(x => x.Id.StartsWith("quest_level"));
 
-                var hs = new HashSet<string>();
-                foreach (var st in _state.QuestState)
+                var questIds = new HashSet<string>();
+                foreach (var questState in _state.QuestState)
                 {
-                    hs.Add(st.Id);
+                    questIds.Add(questState.Id);
                 }
 
                 foreach (var def in _sharedLogicCore.Defs.Quests)
                 {
-                    if (def.Id.StartsWith("quest_event") && !hs.Contains(def.Id))
+                    if (def.Id.StartsWith("quest_event") && !questIds.Contains(def.Id))
                     {
                         _state.QuestState.Add(new QuestState { Id = def.Id });
                     }
