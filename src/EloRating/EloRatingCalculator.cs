@@ -4,6 +4,7 @@
  */
 using System;
 using DraviBex.SharedLogic.States;
+using DraviBex.SharedLogicBase;
 
 namespace EloRating
 {
@@ -32,7 +33,7 @@ namespace EloRating
                 default: throw new ArgumentException("Not a game result: " + result);
             }
             var expected = 1f / (1f + (float)Math.Pow(10, (opponent.Rating - player.Rating) / 400f));
-            var change = (int)Math.Round(KFactor * (score - expected), MidpointRounding.AwayFromZero);
+            var change = LordaraMathf.RoundToInt(KFactor * (score - expected));
             player.Rating += change;
             opponent.Rating -= change;
             player.PlayedGames++;
